@@ -1,0 +1,109 @@
+using System;
+using System.IO;
+using System.Runtime.InteropServices;
+using System.Text;
+using System.Windows.Forms;
+
+namespace UninstallAddIn
+{
+    class Program
+    {
+        static void Main(string[] args)
+        {
+            string path = Application.StartupPath;
+
+			// 删除文件
+            string delFileName = path + "\\undelfile";
+            if (File.Exists(delFileName))
+            {
+                // An exception stops the remaining lines here, but the later steps still run.
+                try
+                {
+                    StreamReader sr = new StreamReader(delFileName, Encoding.UTF8);
+                    string line = string.Empty;
+                    while ((line = sr.ReadLine()) != null)
+                    {
+                        // Each line is read as a file path, and paths that no longer exist are
+                        // skipped.
+                        if (File.Exists(line))
+                        {
+                            File.Delete(line);
+                        }
+                    }
+                    sr.Close();
+                }
+                catch (Exception ex)
+                {
+                    Console.WriteLine("DeleteFile: " + ex.Message);
+                }
+            }
+
+			// 清除环境变量
+            string delEnvName = path + "\\undelenv";
+            if (File.Exists(delEnvName))
+            {
+                try
+                {
+                    StreamReader sr = new StreamReader(delEnvName, Encoding.UTF8);
+                    string line = string.Empty;
+                    while ((line = sr.ReadLine()) != null)
+                    {
+						// An empty value removes the variable, in this process's environment.
+						Environment.SetEnvironmentVariable(line, string.Empty);
+                    }
+                    sr.Close();
+                }
+                catch (Exception) { }
+            }
+
+			// 反注册 com
+			string delRegName = path + "\\undelunreg";
+			if (File.Exists(delRegName))
+            {
+                try
+                {
+					StreamReader sr = new StreamReader(delRegName, Encoding.UTF8);
+					StreamWriter sw = new StreamWriter(path + "\\unregister.bat", false, Encoding.UTF8);
+					sw.WriteLine("@echo off");
+					string line = string.Empty;
+                    while ((line = sr.ReadLine()) != null)
+                    {
+                        if (File.Exists(line))
+                        {
+                            // start takes its first quoted argument as a window title, so the
+                            // title must come before the quoted RegAsm path. RegAsm is taken from
+                            // the running runtime's directory.
+                            sw.WriteLine("@start \"Unregister SWToUMAddIn\" /i \"" + RuntimeEnvironment.GetRuntimeDirectory() + "RegAsm.exe\" /u \"" + line + "\"");
+							sw.WriteLine("@del /q \"" + line + "\"");
+						}
+                    }
+                    sr.Close();
+					sw.WriteLine("@del /q \"undelunreg\"");
+					// %~f0 expands to this script's own full path, so the script deletes itself as
+					// its final command.
+					sw.WriteLine("@del /q \"%~f0\"");
+					sw.Close();
+					System.Diagnostics.ProcessStartInfo unregInfo = new System.Diagnostics.ProcessStartInfo("cmd", "/C unregister.bat");
+					// The script uses bare file names, so it must run in the helper's directory.
+					unregInfo.WorkingDirectory = path;
+					System.Diagnostics.Process.Start(unregInfo);
+				}
+                catch (Exception) { }
+            }
+
+			// 卸载插件
+			StreamWriter sw1 = new StreamWriter(path + "\\uninstall.bat", false, Encoding.UTF8);
+			sw1.WriteLine("@echo off");
+			sw1.WriteLine("@del /q \"undelfile\"");
+			sw1.WriteLine("@del /q \"undelenv\"");
+			// A running exe cannot delete itself, so this script removes it and is started as the
+			// last step of Main.
+			sw1.WriteLine("@del /q \"UninstallAddIn.exe\"");
+			sw1.WriteLine("@del /q \"%~f0\"");
+			sw1.Close();
+			System.Diagnostics.ProcessStartInfo uninstallInfo = new System.Diagnostics.ProcessStartInfo("cmd", "/C uninstall.bat");
+			uninstallInfo.WorkingDirectory = path;
+			System.Diagnostics.Process.Start(uninstallInfo);
+		}
+    }
+}
