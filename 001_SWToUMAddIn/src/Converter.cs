@@ -822,7 +822,7 @@ namespace SWToUMAddIn
                     if (ChComp != null)
                     {
                         TVector LLocalInertCenter = new TVector(LocalInertCenter);
-                        LLocalInertCenter.Multiply(A01, false);
+                        LLocalInertCenter = LLocalInertCenter.Multiply(A01, false);
                         LocalInertCenter.Add(r, LLocalInertCenter);
                     }
 
@@ -1227,6 +1227,10 @@ namespace SWToUMAddIn
                     }
                 }
             }
+
+            // A cancelled conversion leaves the file cut off, without its closing header.
+            if (CheckCancel())
+                return;
 
             // Заключительный заголовок
             AddStr("with end;");
