@@ -26,8 +26,10 @@ namespace SWToUMAddIn
             mCookie = Cookie;
             mSWApp.SetAddinCallbackInfo(0, this, mCookie);
 
-            mSWApp.AddMenuItem2((int)swDocumentTypes_e.swDocPART, mCookie, "Save as UM file...@&File", -1, "SaveAsUMFile", "", "Save the model as a UM file");
-            mSWApp.AddMenuItem2((int)swDocumentTypes_e.swDocASSEMBLY, mCookie, "Save as UM file...@&File", -1, "SaveAsUMFile", "", "Save the model as a UM file");
+            foreach (swDocumentTypes_e ADocumentType in new[] { swDocumentTypes_e.swDocPART, swDocumentTypes_e.swDocASSEMBLY })
+            {
+                mSWApp.AddMenuItem2((int)ADocumentType, mCookie, "Save as UM file...@&File", -1, "SaveAsUMFile", "", "Save the model as a UM file");
+            }
 
             // UM Input is started on the saved file when UM is installed.
             string AInstallDir;
@@ -80,7 +82,7 @@ namespace SWToUMAddIn
         [ComRegisterFunction]
         public static void RegisterFunction(Type aType)
         {
-            RegistryKey AKey = Registry.LocalMachine.CreateSubKey("SOFTWARE\\SolidWorks\\Addins\\{" + aType.GUID.ToString() + "}");
+            RegistryKey AKey = Registry.LocalMachine.CreateSubKey(AddInKey(aType));
             AKey.SetValue(null, 0);
             AKey.SetValue("Title", "SWToUMAddIn");
             AKey.SetValue("Description", "Saves the active part or assembly as a Universal Mechanism file");
@@ -90,7 +92,15 @@ namespace SWToUMAddIn
         [ComUnregisterFunction]
         public static void UnregisterFunction(Type aType)
         {
-            Registry.LocalMachine.DeleteSubKey("SOFTWARE\\SolidWorks\\Addins\\{" + aType.GUID.ToString() + "}", false);
+            Registry.LocalMachine.DeleteSubKey(AddInKey(aType), false);
+        }
+
+        /// <summary>
+        /// The key under HKEY_LOCAL_MACHINE by which SolidWorks finds the add-in.
+        /// </summary>
+        private static string AddInKey(Type aType)
+        {
+            return "SOFTWARE\\SolidWorks\\Addins\\{" + aType.GUID.ToString() + "}";
         }
     }
 }
