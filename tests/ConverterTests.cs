@@ -294,6 +294,18 @@ with end;
             Assert.EndsWith("  edges=4,5,2;\nwith end;\n", AText);
         }
 
+        [Fact]
+        public void ReportsFileThatCantBeOpened()
+        {
+            // A finished conversion leaves its worker and its success behind.
+            Convert("Tetra.SLDPRT");
+            IModelDoc2 ADocument = ModelDoc2.Open(Sample("Tetra.SLDPRT"));
+            string AFileName = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName(), "Tetra.txt");
+
+            Assert.Equal(1, CloseForms("UM Converter", () => new Converter(AFileName, ref ADocument).RunConvert()));
+            Assert.False(GlobalTools.globalSaveFileDone);
+        }
+
         /// <summary>
         /// Runs aAction while closing each form titled aTitle that it shows, such as a message
         /// box, and gives how many there were.

@@ -150,6 +150,13 @@ namespace SWToUMAddIn
         // Запуск конвертирования
         public void RunConvert()
         {
+            // The file could not be opened: the constructor has said so, and nothing is saved.
+            if (mFileWriter == null)
+            {
+                GlobalTools.globalSaveFileDone = false;
+                return;
+            }
+
             GlobalTools.globalCurrentPartName = String.Empty;
 
             // Запустить background worker
@@ -280,7 +287,9 @@ namespace SWToUMAddIn
                         if (ChComp.IGetChildrenCount() == 0)
                         {
                             object[] AObjs = ChComp.GetBodies2((int)swBodyType_e.swAllBodies);
-                            aCount += AObjs.Length;
+                            // A suppressed component has no bodies.
+                            if (AObjs != null)
+                                aCount += AObjs.Length;
 
                         }
                         // Разобрать всех детей
@@ -1097,8 +1106,8 @@ namespace SWToUMAddIn
                             else
                             {
                                 // This assumes that a leaf component has at least one body. An
-                                // empty array throws here, and the catch below skips the component
-                                // without a message.
+                                // empty array throws here, and the catch below lists the component
+                                // among the models that can't be saved.
                                 Body2 ABody = (Body2)AObjs[0];
 
                                 if (ABody != null)
@@ -1110,7 +1119,7 @@ namespace SWToUMAddIn
                     }
                     catch (Exception)
                     {
-
+                        mErrorPartList.Add(ChComp.Name2.Replace("/", "."));
                     }
 
 

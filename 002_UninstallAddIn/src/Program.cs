@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.IO;
 using System.Runtime.InteropServices;
 using System.Text;
@@ -19,18 +20,20 @@ namespace UninstallAddIn
                 // An exception stops the remaining lines here, but the later steps still run.
                 try
                 {
-                    StreamReader sr = new StreamReader(delFileName, Encoding.UTF8);
-                    string line = string.Empty;
-                    while ((line = sr.ReadLine()) != null)
+                    // The list is closed on an exception too, so that the script can delete it.
+                    using (StreamReader sr = new StreamReader(delFileName, Encoding.UTF8))
                     {
-                        // Each line is read as a file path, and paths that no longer exist are
-                        // skipped.
-                        if (File.Exists(line))
+                        string line = string.Empty;
+                        while ((line = sr.ReadLine()) != null)
                         {
-                            File.Delete(line);
+                            // Each line is read as a file path, and paths that no longer exist are
+                            // skipped.
+                            if (File.Exists(line))
+                            {
+                                File.Delete(line);
+                            }
                         }
                     }
-                    sr.Close();
                 }
                 catch (Exception ex)
                 {
@@ -48,8 +51,11 @@ namespace UninstallAddIn
                     string line = string.Empty;
                     while ((line = sr.ReadLine()) != null)
                     {
-						// An empty value removes the variable, in this process's environment.
+						// An empty value removes the variable from this process's environment and
+						// from the user's and the machine's, where the installer set it.
 						Environment.SetEnvironmentVariable(line, string.Empty);
+						Environment.SetEnvironmentVariable(line, string.Empty, EnvironmentVariableTarget.User);
+						Environment.SetEnvironmentVariable(line, string.Empty, EnvironmentVariableTarget.Machine);
                     }
                     sr.Close();
                 }
@@ -63,7 +69,7 @@ namespace UninstallAddIn
                 try
                 {
 					StreamReader sr = new StreamReader(delRegName, Encoding.UTF8);
-					StreamWriter sw = new StreamWriter(path + "\\unregister.bat", false, Encoding.UTF8);
+					StreamWriter sw = new StreamWriter(path + "\\unregister.bat", false, Encoding.GetEncoding(CultureInfo.CurrentCulture.TextInfo.OEMCodePage));
 					sw.WriteLine("@echo off");
 					string line = string.Empty;
                     while ((line = sr.ReadLine()) != null)
@@ -71,9 +77,10 @@ namespace UninstallAddIn
                         if (File.Exists(line))
                         {
                             // start takes its first quoted argument as a window title, so the
-                            // title must come before the quoted RegAsm path. RegAsm is taken from
-                            // the running runtime's directory.
-                            sw.WriteLine("@start \"Unregister SWToUMAddIn\" /i \"" + RuntimeEnvironment.GetRuntimeDirectory() + "RegAsm.exe\" /u \"" + line + "\"");
+                            // title must come before the quoted RegAsm path. /wait lets RegAsm
+                            // finish before the DLL is deleted. RegAsm is taken from the running
+                            // runtime's directory.
+                            sw.WriteLine("@start \"Unregister SWToUMAddIn\" /wait /i \"" + RuntimeEnvironment.GetRuntimeDirectory() + "RegAsm.exe\" /u \"" + line + "\"");
 							sw.WriteLine("@del /q \"" + line + "\"");
 						}
                     }
@@ -88,11 +95,14 @@ namespace UninstallAddIn
 					unregInfo.WorkingDirectory = path;
 					System.Diagnostics.Process.Start(unregInfo);
 				}
-                catch (Exception) { }
+                catch (Exception ex)
+                {
+                    Console.WriteLine("Unregister: " + ex.Message);
+                }
             }
 
 			// 卸载插件
-			StreamWriter sw1 = new StreamWriter(path + "\\uninstall.bat", false, Encoding.UTF8);
+			StreamWriter sw1 = new StreamWriter(path + "\\uninstall.bat", false, Encoding.GetEncoding(CultureInfo.CurrentCulture.TextInfo.OEMCodePage));
 			sw1.WriteLine("@echo off");
 			sw1.WriteLine("@del /q \"undelfile\"");
 			sw1.WriteLine("@del /q \"undelenv\"");

@@ -166,7 +166,8 @@ namespace SolidWorks.Interop.sldworks
     /// <summary>
     /// A sub-assembly holds child components; a leaf names its part file. Name2 is the
     /// component's path in the assembly, such as "Frame-1/Bolt-2". Xform holds the rotation
-    /// (a11, a21, a31, a12, ...) and then the translation.
+    /// (a11, a21, a31, a12, ...) and then the translation. A leaf with no part file stands for a
+    /// suppressed component: it has no model document and no bodies.
     /// </summary>
     public class Component2 : IComponent2
     {
@@ -212,7 +213,7 @@ namespace SolidWorks.Interop.sldworks
 
         public object[] GetBodies2(int aBodyType)
         {
-            return mPart != null ? mPart.Bodies.ToArray() : new Body2[0];
+            return mPart != null ? mPart.Bodies.ToArray() : null;
         }
 
         public object GetXform()
