@@ -12,6 +12,8 @@ namespace UninstallAddIn
         static void Main(string[] args)
         {
             string path = Application.StartupPath;
+            // cmd reads its scripts in the console's code page, with no byte order mark.
+            Encoding scriptEncoding = Encoding.GetEncoding(CultureInfo.CurrentCulture.TextInfo.OEMCodePage);
 
 			// 删除文件
             string delFileName = path + "\\undelfile";
@@ -69,7 +71,7 @@ namespace UninstallAddIn
                 try
                 {
 					StreamReader sr = new StreamReader(delRegName, Encoding.UTF8);
-					StreamWriter sw = new StreamWriter(path + "\\unregister.bat", false, Encoding.GetEncoding(CultureInfo.CurrentCulture.TextInfo.OEMCodePage));
+					StreamWriter sw = new StreamWriter(path + "\\unregister.bat", false, scriptEncoding);
 					sw.WriteLine("@echo off");
 					string line = string.Empty;
                     while ((line = sr.ReadLine()) != null)
@@ -102,7 +104,7 @@ namespace UninstallAddIn
             }
 
 			// 卸载插件
-			StreamWriter sw1 = new StreamWriter(path + "\\uninstall.bat", false, Encoding.GetEncoding(CultureInfo.CurrentCulture.TextInfo.OEMCodePage));
+			StreamWriter sw1 = new StreamWriter(path + "\\uninstall.bat", false, scriptEncoding);
 			sw1.WriteLine("@echo off");
 			sw1.WriteLine("@del /q \"undelfile\"");
 			sw1.WriteLine("@del /q \"undelenv\"");
