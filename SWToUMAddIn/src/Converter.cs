@@ -438,7 +438,7 @@ namespace SWToUMAddIn
 
                         // Матрица локального базиса
                         ArCurve.A01 = new TMatrix3(false);
-                        ArCurve.A01 = ArCurve.A01.FillMaxtrixByZVector(AVectorA);
+                        ArCurve.A01 = ArCurve.A01.FillMatrixByZVector(AVectorA);
 
                         ArCurve.mRadius = AParams[6];
 
@@ -549,16 +549,16 @@ namespace SWToUMAddIn
 
                         TNurbsParam ArCurve = new TNurbsParam();
 
-                        int Aperiodic = 0;
+                        int APeriodic = 0;
 
                         // The first two doubles of the B-curve array each pack two integers:
                         // dimension with degree, and knot count with the periodic flag.
                         DoubleIntConv.Unpack(AParams[0], out ArCurve.mDimension, out ArCurve.mDegree);
 
                         // Ограниченность 
-                        DoubleIntConv.Unpack(AParams[1], out ArCurve.mNumKnots, out Aperiodic);
+                        DoubleIntConv.Unpack(AParams[1], out ArCurve.mNumKnots, out APeriodic);
 
-                        ArCurve.mPeriodic = Aperiodic == 1;
+                        ArCurve.mPeriodic = APeriodic == 1;
 
 
                         // Проверка длины массива

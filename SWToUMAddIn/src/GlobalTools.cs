@@ -20,12 +20,12 @@ namespace SWToUMAddIn
         /// </summary>
         public static void CancelConvertWorker()
         {
-            DialogResult dlgReault = MessageBox.Show("Do you really want to cancel conversion?",
+            DialogResult dlgResult = MessageBox.Show("Do you really want to cancel conversion?",
                                                      "Confirmation",
                                                      MessageBoxButtons.OKCancel,
                                                      MessageBoxIcon.Warning);
 
-            if (dlgReault == System.Windows.Forms.DialogResult.OK)
+            if (dlgResult == System.Windows.Forms.DialogResult.OK)
             {
                 if (GlobalTools.globalBackgroundWorker != null)
                 {

@@ -81,7 +81,7 @@ namespace SWToUMAddIn
         /// Builds an orthonormal basis from ez and returns it transposed, so the basis vectors end
         /// up as columns. Normalizes ez in place, which changes the caller's vector.
         /// </summary>
-        public TMatrix3 FillMaxtrixByZVector(TVector ez)
+        public TMatrix3 FillMatrixByZVector(TVector ez)
         {
             // Create a trasnformation matrix
             // transforms its rows from basic vectors 
@@ -89,16 +89,16 @@ namespace SWToUMAddIn
             ez.Normalize();
             FillLine(2, ez); //the third row contains basic PATRAN vector
 
-            TVector vyirany = new TVector(0, 0, 1);
+            TVector selectedAxis = new TVector(0, 0, 1);
             //direction of new vector from PATRAN 
 
-            TVector ex = new TVector(ez, vyirany);
+            TVector ex = new TVector(ez, selectedAxis);
 
             //error of vector multiply is very small => it will be ky == 0
             if (ex.Abs() < 0.1)
             {  // vector multiply
-                vyirany = new TVector(0, 1, 0);
-                ex = new TVector(ez, vyirany);
+                selectedAxis = new TVector(0, 1, 0);
+                ex = new TVector(ez, selectedAxis);
             }
             ex.Normalize();
             FillLine(0, ex); //the first matrix row;

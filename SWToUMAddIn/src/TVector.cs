@@ -27,10 +27,10 @@ namespace SWToUMAddIn
         {
 
 
-            double[] ptata = aVertex.GetPoint();
-            mX = ptata[0];
-            mY = ptata[1];
-            mZ = ptata[2];
+            double[] pointData = aVertex.GetPoint();
+            mX = pointData[0];
+            mY = pointData[1];
+            mZ = pointData[2];
         }
 
         public TVector(TVector aVector)
