@@ -111,7 +111,6 @@ namespace SWToUMAddIn
                     if (mDocumentIsAssembly)
                     {
                         mAssemblyWaitForm = new AssemblyWaitForm();
-                        mDocumentIsAssembly = true;
                         //Добавить обработчики событий
                         GlobalTools.globalBackgroundWorker.ProgressChanged +=
                             new ProgressChangedEventHandler(mAssemblyWaitForm.WorkerProgressChanged);
@@ -678,7 +677,7 @@ namespace SWToUMAddIn
                     Count++;
                 }
             }
-            return Count *= 3;
+            return Count * 3;
         }
 
 
@@ -830,8 +829,7 @@ namespace SWToUMAddIn
                     // assembly coordinates as r + A01·c.
                     if (ChComp != null)
                     {
-                        TVector LLocalInertCenter = new TVector(LocalInertCenter);
-                        LLocalInertCenter = LLocalInertCenter.Multiply(A01, false);
+                        TVector LLocalInertCenter = LocalInertCenter.Multiply(A01, false);
                         LocalInertCenter.Add(r, LLocalInertCenter);
                     }
 
@@ -1071,7 +1069,7 @@ namespace SWToUMAddIn
                             string sColor = GetColor(AColorValue);
 
                             // Тела детали
-                            object[] AObjs = (object[])ChComp.GetBodies2((int)swBodyType_e.swAllBodies);
+                            object[] AObjs = ChComp.GetBodies2((int)swBodyType_e.swAllBodies);
 
                             double ADensity = 7800;
 
