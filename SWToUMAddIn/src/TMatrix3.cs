@@ -155,12 +155,11 @@ namespace SWToUMAddIn
         }
 
         /// <summary>
-        /// Despite the comment, the result is returned and this is not changed; only aA and aB are
-        /// read.
+        /// Returns aA x aB as a new matrix; this is not changed, and only aA and aB are read.
         /// </summary>
         public TMatrix3 Multiply(TMatrix3 aA, TMatrix3 aB)
         {
-            // this = aA x aB
+            // aA x aB
             TMatrix3 tempMatrix = new TMatrix3();
             tempMatrix[0, 0] = aA[0, 0] * aB[0, 0] + aA[0, 1] * aB[1, 0] + aA[0, 2] * aB[2, 0];
             tempMatrix[0, 1] = aA[0, 0] * aB[0, 1] + aA[0, 1] * aB[1, 1] + aA[0, 2] * aB[2, 1];
