@@ -71,8 +71,8 @@ namespace UninstallAddIn
                 try
                 {
 					StreamReader sr = new StreamReader(delRegName, Encoding.UTF8);
-					StreamWriter sw = new StreamWriter(path + "\\unregister.bat", false, scriptEncoding);
-					sw.WriteLine("@echo off");
+					StreamWriter unregWriter = new StreamWriter(path + "\\unregister.bat", false, scriptEncoding);
+					unregWriter.WriteLine("@echo off");
 					string line = string.Empty;
                     while ((line = sr.ReadLine()) != null)
                     {
@@ -82,16 +82,16 @@ namespace UninstallAddIn
                             // title must come before the quoted RegAsm path. /wait lets RegAsm
                             // finish before the DLL is deleted. RegAsm is taken from the running
                             // runtime's directory.
-                            sw.WriteLine("@start \"Unregister SWToUMAddIn\" /wait /i \"" + RuntimeEnvironment.GetRuntimeDirectory() + "RegAsm.exe\" /u \"" + line + "\"");
-							sw.WriteLine("@del /q \"" + line + "\"");
+                            unregWriter.WriteLine("@start \"Unregister SWToUMAddIn\" /wait /i \"" + RuntimeEnvironment.GetRuntimeDirectory() + "RegAsm.exe\" /u \"" + line + "\"");
+							unregWriter.WriteLine("@del /q \"" + line + "\"");
 						}
                     }
                     sr.Close();
-					sw.WriteLine("@del /q \"undelunreg\"");
+					unregWriter.WriteLine("@del /q \"undelunreg\"");
 					// %~f0 expands to this script's own full path, so the script deletes itself as
 					// its final command.
-					sw.WriteLine("@del /q \"%~f0\"");
-					sw.Close();
+					unregWriter.WriteLine("@del /q \"%~f0\"");
+					unregWriter.Close();
 					System.Diagnostics.ProcessStartInfo unregInfo = new System.Diagnostics.ProcessStartInfo("cmd", "/C unregister.bat");
 					// The script uses bare file names, so it must run in the helper's directory.
 					unregInfo.WorkingDirectory = path;
@@ -104,15 +104,15 @@ namespace UninstallAddIn
             }
 
 			// 卸载插件
-			StreamWriter sw1 = new StreamWriter(path + "\\uninstall.bat", false, scriptEncoding);
-			sw1.WriteLine("@echo off");
-			sw1.WriteLine("@del /q \"undelfile\"");
-			sw1.WriteLine("@del /q \"undelenv\"");
+			StreamWriter uninstallWriter = new StreamWriter(path + "\\uninstall.bat", false, scriptEncoding);
+			uninstallWriter.WriteLine("@echo off");
+			uninstallWriter.WriteLine("@del /q \"undelfile\"");
+			uninstallWriter.WriteLine("@del /q \"undelenv\"");
 			// A running exe cannot delete itself, so this script removes it and is started as the
 			// last step of Main.
-			sw1.WriteLine("@del /q \"UninstallAddIn.exe\"");
-			sw1.WriteLine("@del /q \"%~f0\"");
-			sw1.Close();
+			uninstallWriter.WriteLine("@del /q \"UninstallAddIn.exe\"");
+			uninstallWriter.WriteLine("@del /q \"%~f0\"");
+			uninstallWriter.Close();
 			System.Diagnostics.ProcessStartInfo uninstallInfo = new System.Diagnostics.ProcessStartInfo("cmd", "/C uninstall.bat");
 			uninstallInfo.WorkingDirectory = path;
 			System.Diagnostics.Process.Start(uninstallInfo);
