@@ -122,8 +122,7 @@ namespace SWToUMAddIn
         {
             double tempDbl = aIndex * (TMax - TMin) + TMin;
             TVector tempPoint = new TVector(mRadius * Math.Cos(tempDbl), mRadius * Math.Sin(tempDbl), 0);
-            // Only a holder for the sum; its value is overwritten by the Add below.
-            TVector vectorResult = new TVector(tempPoint);  // klon
+            TVector vectorResult = new TVector();
             tempPoint = tempPoint.Multiply(A01, false);
             vectorResult.Add(mR, tempPoint);
             return vectorResult;
